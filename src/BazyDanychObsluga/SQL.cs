@@ -572,7 +572,7 @@ namespace EksportPOSNet.BazyDanychObsluga
             return listSklepy;
         }
 
-        public DataTable CommandToTable(string command, CommandType type, params SqlParameter[] parametry)
+        public DataTable CommandToTable(string command, CommandType type = CommandType.Text, params SqlParameter[] parametry)
         {
             try
             {

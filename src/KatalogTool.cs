@@ -42,9 +42,9 @@ namespace EksportPOSNet
         }
         public static string PelnaSciezka(String katalog)
         {
-            // Paths are resolved against the folder of the running executable, not the current
-            // working directory.
-            return Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\" + katalog;
+            // Paths are resolved against the program's base folder (the folder of the running
+            // executable), not the current working directory.
+            return AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + "\\" + katalog;
         }
         public static void UtworzKatalog(string nazwa)
         {

@@ -80,10 +80,10 @@ namespace SqlServer
     internal class SesjaTds
     {
         // Message types (packet header) and tokens of TDS.
-        private const byte PAKIET_WYNIK = 0x04, PAKIET_BATCH = 0x01, PAKIET_RPC = 0x03, PAKIET_ATTENTION = 0x06,
+        private const byte PAKIET_WYNIK = 0x04, PAKIET_BATCH = 0x01, PAKIET_RPC = 0x03,
                            PAKIET_LOGIN7 = 0x10, PAKIET_TM = 0x0E, PAKIET_PRELOGIN = 0x12;
         private const byte TOKEN_DONE = 0xFD, TOKEN_DONEPROC = 0xFE, TOKEN_DONEINPROC = 0xFF;
-        private const ushort DONE_MORE = 0x01, DONE_ERROR = 0x02, DONE_COUNT = 0x10, DONE_ATTN = 0x20;
+        private const ushort DONE_MORE = 0x01, DONE_ERROR = 0x02, DONE_COUNT = 0x10;
         private static readonly byte[] KOLACJA = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
         private readonly TcpClient _klient;
@@ -122,7 +122,6 @@ namespace SqlServer
                             case PAKIET_BATCH: Batch(dane); break;
                             case PAKIET_RPC: Rpc(dane); break;
                             case PAKIET_TM: Transakcja(dane); break;
-                            case PAKIET_ATTENTION: Wyslij(Done(new Zapis(), TOKEN_DONE, DONE_ATTN, 0, 0)); break;
                         }
                     }
                 }

@@ -70,10 +70,13 @@ namespace EksportPOSNet.Tests
         }
 
         /// <summary>
-        /// Opens an archive with the library's password into a new folder and returns the folder.
+        /// Opens an archive, whose every entry must be encrypted, with the library's password into a
+        /// new folder and returns the folder.
         /// </summary>
         public string Rozpakuj(string plikZip)
         {
+            using (ZipFile zip = new ZipFile(plikZip))
+                Assert.All(zip.Cast<ZipEntry>(), e => Assert.True(e.IsCrypted, e.Name));
             string cel = Path.Combine(Katalog, Path.GetFileNameWithoutExtension(plikZip) + "_" + Guid.NewGuid().ToString("N"));
             new FastZip() { Password = "1" }.ExtractZip(plikZip, cel, null);
             return cel;

@@ -576,15 +576,12 @@ namespace SqlServer
                         return new decimal(czesci[0], czesci[1], czesci[2], d[poz] == 0, skala);
                     }
                 case 0xE7: // NVARCHAR
-                case 0xEF: // NCHAR
                 case 0xA7: // BIGVARCHAR
-                case 0xAF: // BIGCHAR
                 case 0xA5: // BIGVARBINARY
-                case 0xAD: // BIGBINARY
                     {
                         int max = BitConverter.ToUInt16(d, p);
                         p += 2;
-                        bool tekst = typ != 0xA5 && typ != 0xAD;
+                        bool tekst = typ != 0xA5;
                         if (tekst)
                             p += 5;
                         byte[] dane;
@@ -599,7 +596,7 @@ namespace SqlServer
                         }
                         if (dane == null) return DBNull.Value;
                         if (!tekst) return dane;
-                        return (typ == 0xE7 || typ == 0xEF ? Encoding.Unicode : Encoding.GetEncoding(1252)).GetString(dane);
+                        return (typ == 0xE7 ? Encoding.Unicode : Encoding.GetEncoding(1252)).GetString(dane);
                     }
                 default:
                     throw new NotSupportedException("Typ parametru TDS 0x" + typ.ToString("X2") + " nie jest obsługiwany");

@@ -346,25 +346,27 @@ namespace EksportPOSNet.BazyDanychObsluga
         {
             try
             {
-                var fs = new FileStream(pelna_nazwa_pliku,FileMode.Open, FileAccess.Read);
-                var br = new BinaryReader(fs);
-                // The cast to int limits the file to 2 GB, the largest size ReadBytes can take in
-                // one call.
-                var image = br.ReadBytes((int)fs.Length);
-                var fInfo = new FileInfo(pelna_nazwa_pliku);
+                using (var fs = new FileStream(pelna_nazwa_pliku,FileMode.Open, FileAccess.Read))
+                using (var br = new BinaryReader(fs))
+                {
+                    // The cast to int limits the file to 2 GB, the largest size ReadBytes can take in
+                    // one call.
+                    var image = br.ReadBytes((int)fs.Length);
+                    var fInfo = new FileInfo(pelna_nazwa_pliku);
 
-                SqlCommand cmd1 = new SqlCommand() { CommandType = CommandType.Text, Connection = _conn, CommandTimeout = 0 };
-                cmd1.CommandText = "UPDATE EKSPORT_POS_PLIKI SET STATUS = 'T',  NAZWA_PLIKU = @NAZWA_PLIKU, PLIK_BAZY = @PLIK_BAZY, ROZMIAR_PLIKU = @ROZMIAR_PLIKU, FILE_SIZE = @FILE_SIZE  WHERE ID_POZ = @ID_PLIKU ";
-                cmd1.Parameters.Add(new SqlParameter("@NAZWA_PLIKU", Path.GetFileName(pelna_nazwa_pliku)));
-                cmd1.Parameters.Add(new SqlParameter("@PLIK_BAZY", image));
-                // The size in KB, as a float. For example, 1536 bytes gives 1.5.
-                cmd1.Parameters.Add(new SqlParameter("@ROZMIAR_PLIKU", fInfo.Length / 1024f));
-                cmd1.Parameters.Add(new SqlParameter("@ID_PLIKU", id_pliku));
-                cmd1.Parameters.Add(new SqlParameter("@FILE_SIZE", fInfo.Length));
-                cmd1.ExecuteNonQuery();
-                fs.Flush();
-                fs.Close();
-                br.Close();
+                    SqlCommand cmd1 = new SqlCommand() { CommandType = CommandType.Text, Connection = _conn, CommandTimeout = 0 };
+                    cmd1.CommandText = "UPDATE EKSPORT_POS_PLIKI SET STATUS = 'T',  NAZWA_PLIKU = @NAZWA_PLIKU, PLIK_BAZY = @PLIK_BAZY, ROZMIAR_PLIKU = @ROZMIAR_PLIKU, FILE_SIZE = @FILE_SIZE  WHERE ID_POZ = @ID_PLIKU ";
+                    cmd1.Parameters.Add(new SqlParameter("@NAZWA_PLIKU", Path.GetFileName(pelna_nazwa_pliku)));
+                    cmd1.Parameters.Add(new SqlParameter("@PLIK_BAZY", image));
+                    // The size in KB, as a float. For example, 1536 bytes gives 1.5.
+                    cmd1.Parameters.Add(new SqlParameter("@ROZMIAR_PLIKU", fInfo.Length / 1024f));
+                    cmd1.Parameters.Add(new SqlParameter("@ID_PLIKU", id_pliku));
+                    cmd1.Parameters.Add(new SqlParameter("@FILE_SIZE", fInfo.Length));
+                    cmd1.ExecuteNonQuery();
+                    fs.Flush();
+                    fs.Close();
+                    br.Close();
+                }
             }
             catch (Exception ex)
             {

@@ -57,15 +57,15 @@ namespace EksportPOSNet.Klasy
             {
                 using (XmlWriter writer = XmlWriter.Create(sww, cfg))
                 {
-                    serializer.Serialize(sww, obj, st);
+                    serializer.Serialize(writer, obj, st);
                 }
                 return sww.ToString();
             }
         }
 
         /// <summary>
-        /// StringWriter reports UTF-16 by default. This override makes the XML written through it
-        /// declare Windows-1250 instead. The returned string is still a .NET string.
+        /// StringWriter reports UTF-16 by default. This override reports Windows-1250 instead; the
+        /// settings omit the XML declaration, and the returned string is still a .NET string.
         /// </summary>
         private class StringWritterEnc : StringWriter
         {

@@ -40,6 +40,8 @@ namespace EksportPOSNet.Tests
         {
             string xml_out = "";
             int wynik = new ICEEksportPOSNet().EksportBazyPOS(ObslugaXML.OBJToXML(req), ref xml_out);
+            // The response is written with the serializer's settings: no XML declaration, no indentation.
+            Assert.StartsWith("<EKSPORT_NET_RESPONSE ", xml_out);
             EksportNetResponse resp = ObslugaXML.XMLToOBJ<EksportNetResponse>(xml_out);
             Assert.Equal(wynik, resp.WYNIK);
             return resp;

@@ -72,7 +72,7 @@ namespace EksportPOSNet
                     // A timestamped subfolder is appended once per call, so all shops of one run
                     // are copied into the same folder. An empty value means no local copy.
                     if (this.REQ.FOLDER_PLIKU_LOCAL != "")
-                        this.REQ.FOLDER_PLIKU_LOCAL = Path.Combine(this.REQ.FOLDER_PLIKU_LOCAL, "Eksport_POS_" + DateTime.Now.ToString("yyyyMMdd_HHmmssfff"));
+                        this.REQ.FOLDER_PLIKU_LOCAL = Path.Combine(this.REQ.FOLDER_PLIKU_LOCAL, "Eksport_POS_" + DateTime.Now.ToString(Stale.FORMAT_DATA_CZAS));
 
                     // The shop list has three sources: automatic export, all active shops, or the
                     // shops sent in the request. Any shop that fails stops the remaining shops,
@@ -207,7 +207,7 @@ namespace EksportPOSNet
                                 // the SQLite file back as well.
                                 if (this.REQ.TRYB_SERWISOWY == "N")
                                 {
-                                    sql.WykonajProcedureSQLParamTrans("ICEX_OZNACZ_WYEKSPORTOWANE_DANE", null);
+                                    sql.WykonajProcedureSQLParamTrans(SQLProceduryEksportu.OZNACZ_WYEKSPORTOWANE_DANE, null);
                                 }
 
                                 t.Commit();
@@ -267,13 +267,13 @@ namespace EksportPOSNet
             {
                 // The millisecond timestamp keeps names distinct when one shop is exported
                 // repeatedly, for example ICE_12_20240101_120000123.ics.
-                System.String nazwa_pliku_zip_ics = Path.Combine(this.KatalogZIP, String.Format("ICE_{0}_{1}.ics", sk.ID_SKLEPU.ToString(), DateTime.Now.ToString("yyyyMMdd_HHmmssfff")));
+                String nazwa_pliku_zip_ics = Path.Combine(this.KatalogZIP, String.Format(Stale.NAZWA_ZIP, sk.ID_SKLEPU.ToString(), DateTime.Now.ToString(Stale.FORMAT_DATA_CZAS)));
 
                 INFO info = new INFO()
                 {
                     ID_POS = sk.ID_SKLEPU,
                     WYKONAL = this.REQ.NAZWA_UZYTKOWNIKA,
-                    DATA = DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss.fff"),
+                    DATA = DateTime.Now.ToString(Stale.FORMAT_DATA_CZAS_SEPAR),
                     WERSJA = "1",
                     CRC = Narzedzia.MD5FromPath(nazwa_pliku_bazy_sqlite)
                 };

@@ -46,7 +46,7 @@ namespace EksportPOSNet.BazaDanych
 
 
             if (IdSklepuAlt == null) throw new Exception("Towary - brak identyfikatora sklepu"); 
-            var data = sql.CommandToTable("ICEX_TOWARY", CommandType.StoredProcedure,
+            var data = sql.CommandToTable(SQLProceduryEksportu.TOWARY, CommandType.StoredProcedure,
                                                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value)); 
             // A null result means there is nothing to copy, and the local table is left untouched.
             if (data == null) return;
@@ -112,19 +112,19 @@ namespace EksportPOSNet.BazaDanych
         {
             MESSAGES tableMsg = new MESSAGES();
             sekcja = tableMsg.GetType().Name;
-            var dataMsg = sql.CommandToTable("ICEX_MESSAGES", CommandType.StoredProcedure,
+            var dataMsg = sql.CommandToTable(SQLProceduryEksportu.KOMUNIKATY, CommandType.StoredProcedure,
                                    new SqlParameter("@P_TRYB", "NAGLOWKI"));
             if (dataMsg != null) dataMsg.ToSqlite(sqlite, tableMsg);
 
             MESSAGES_PRODUCTS tableMP = new MESSAGES_PRODUCTS();
             sekcja = tableMP.GetType().Name;
-            var dataMP = sql.CommandToTable("ICEX_MESSAGES", CommandType.StoredProcedure,
+            var dataMP = sql.CommandToTable(SQLProceduryEksportu.KOMUNIKATY, CommandType.StoredProcedure,
                        new SqlParameter("@P_TRYB", "TOWARY"));
             if (dataMP != null) dataMP.ToSqlite(sqlite, tableMP);
 
             MESSAGES_GROUPS tableMG = new MESSAGES_GROUPS();
             sekcja = tableMG.GetType().Name;
-            var dataMG = sql.CommandToTable("ICEX_MESSAGES", CommandType.StoredProcedure,
+            var dataMG = sql.CommandToTable(SQLProceduryEksportu.KOMUNIKATY, CommandType.StoredProcedure,
                        new SqlParameter("@P_TRYB", "TYPY_TOW"));
             // Returning here or falling through has the same effect, because this is the last
             // step.
@@ -138,7 +138,7 @@ namespace EksportPOSNet.BazaDanych
             CLIENTS_CARDS tableSqlite = new CLIENTS_CARDS();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_KARTY_STALEGO_KLIENTA", CommandType.StoredProcedure);
+            var data = sql.CommandToTable(SQLProceduryEksportu.KARTY_STALEGO_KLIENTA, CommandType.StoredProcedure);
             if (data == null) return;
             data.ToSqlite(sqlite, tableSqlite);
 
@@ -151,7 +151,7 @@ namespace EksportPOSNet.BazaDanych
 
             // Throws InvalidOperationException when IdSklepuAlt is null, and this happens after
             // sekcja has been set.
-            var data = sql.CommandToTable("ICEX_CONFIG_DATA", CommandType.StoredProcedure,
+            var data = sql.CommandToTable(SQLProceduryEksportu.CONFIG_DATA, CommandType.StoredProcedure,
                     new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value));
             if (data == null) return;
             data.ToSqlite(sqlite, tableSqlite);
@@ -162,7 +162,7 @@ namespace EksportPOSNet.BazaDanych
             D_CASH_OPERATIONS tableSqlite = new D_CASH_OPERATIONS();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_SL_OPERACJE_KASOWE", CommandType.StoredProcedure);
+            var data = sql.CommandToTable(SQLProceduryEksportu.OPERACJE_KASOWE, CommandType.StoredProcedure);
             if (data == null) return;
             data.ToSqlite(sqlite, tableSqlite);
         }
@@ -172,7 +172,7 @@ namespace EksportPOSNet.BazaDanych
             D_MEASURE_UNITS tableSqlite = new D_MEASURE_UNITS();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_JEDNOSTKI", CommandType.StoredProcedure);
+            var data = sql.CommandToTable(SQLProceduryEksportu.SL_JEDNOSTEK, CommandType.StoredProcedure);
             if (data == null) return;
             data.ToSqlite(sqlite, tableSqlite);
         }
@@ -182,7 +182,7 @@ namespace EksportPOSNet.BazaDanych
             D_PAYMENTS_FORMS tableSqlite = new D_PAYMENTS_FORMS();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_FORMY_PLATNOSCI", CommandType.StoredProcedure);
+            var data = sql.CommandToTable(SQLProceduryEksportu.SL_FORMY_PLATNOSCI, CommandType.StoredProcedure);
             if (data == null) return;
             data.ToSqlite(sqlite, tableSqlite);
         }
@@ -192,7 +192,7 @@ namespace EksportPOSNet.BazaDanych
             D_TAX_RATES tableSqlite = new D_TAX_RATES();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_STAWKI_VAT", CommandType.StoredProcedure);
+            var data = sql.CommandToTable(SQLProceduryEksportu.SL_VAT, CommandType.StoredProcedure);
             if (data == null) return;
             data.ToSqlite(sqlite, tableSqlite);
         }
@@ -206,14 +206,14 @@ namespace EksportPOSNet.BazaDanych
             USERS tableSqlite = new USERS();
             sekcja = tableSqlite.GetType().Name;
             
-            var data = sql.CommandToTable("ICEX_UZYTKOWNICY", CommandType.StoredProcedure, 
+            var data = sql.CommandToTable(SQLProceduryEksportu.UZYTKOWNICY, CommandType.StoredProcedure, 
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value));
             if (data != null) data.ToSqlite(sqlite, tableSqlite);
 
             USERS_PERMISSIONS tableSqlite2 = new USERS_PERMISSIONS();
             sekcja = tableSqlite2.GetType().Name;
 
-            var data2 = sql.CommandToTable("ICEX_UPRAWNIENIA", CommandType.StoredProcedure,
+            var data2 = sql.CommandToTable(SQLProceduryEksportu.UZYTKOWNICY_PRAWA, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value));
             if (data2 == null) return;
             data2.ToSqlite(sqlite, tableSqlite2);
@@ -224,7 +224,7 @@ namespace EksportPOSNet.BazaDanych
             COMBINED_SHOPPING tableSqlite = new COMBINED_SHOPPING();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_ZAKUPY_LACZONE", CommandType.StoredProcedure,
+            var data = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_LACZONE, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "NAGLOWKI"));
             if (data != null) data.ToSqlite(sqlite, tableSqlite);
@@ -233,7 +233,7 @@ namespace EksportPOSNet.BazaDanych
             COMBINED_SHOPPING_PRODUCTS tableSqlite2 = new COMBINED_SHOPPING_PRODUCTS();
             sekcja = tableSqlite2.GetType().Name;
 
-            var data2 = sql.CommandToTable("ICEX_ZAKUPY_LACZONE", CommandType.StoredProcedure,
+            var data2 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_LACZONE, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "POZYCJE"));
             if (data2 != null) data2.ToSqlite(sqlite, tableSqlite2);
@@ -241,7 +241,7 @@ namespace EksportPOSNet.BazaDanych
             COMBINED_SHOPPING_CLIENTS tableSqlite3 = new COMBINED_SHOPPING_CLIENTS();
             sekcja = tableSqlite3.GetType().Name;
 
-            var data3 = sql.CommandToTable("ICEX_ZAKUPY_LACZONE", CommandType.StoredProcedure,
+            var data3 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_LACZONE, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "KLIENCI"));
             if (data3 != null) data3.ToSqlite(sqlite, tableSqlite3);
@@ -249,7 +249,7 @@ namespace EksportPOSNet.BazaDanych
             COMBINED_SHOPPING_PRIZE tableSqlite4 = new COMBINED_SHOPPING_PRIZE();
             sekcja = tableSqlite4.GetType().Name;
 
-            var data4 = sql.CommandToTable("ICEX_ZAKUPY_LACZONE_NAGRODY", CommandType.StoredProcedure,
+            var data4 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_LACZONE_NAGRODY, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "NAGLOWKI"));
             if (data4 != null) data4.ToSqlite(sqlite, tableSqlite4);
@@ -258,7 +258,7 @@ namespace EksportPOSNet.BazaDanych
             COMBINED_SHOPPING_PRIZE_PRODUCTS tableSqlite5 = new COMBINED_SHOPPING_PRIZE_PRODUCTS();
             sekcja = tableSqlite5.GetType().Name;
 
-            var data5 = sql.CommandToTable("ICEX_ZAKUPY_LACZONE_NAGRODY", CommandType.StoredProcedure,
+            var data5 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_LACZONE_NAGRODY, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "POZYCJE"));
             if (data5 == null) return;
@@ -270,7 +270,7 @@ namespace EksportPOSNet.BazaDanych
             SHOPPING_FROM_THE_LIST_HEADING tableSqlite = new SHOPPING_FROM_THE_LIST_HEADING();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_ZAKUPY_WG_LIST", CommandType.StoredProcedure,
+            var data = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_WG_LIST, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "NAGLOWKI"));
             if (data != null) data.ToSqlite(sqlite, tableSqlite);
@@ -279,7 +279,7 @@ namespace EksportPOSNet.BazaDanych
             SHOPPING_FROM_THE_LIST_LISTS tableSqlite2 = new SHOPPING_FROM_THE_LIST_LISTS();
             sekcja = tableSqlite2.GetType().Name;
 
-            var data2 = sql.CommandToTable("ICEX_ZAKUPY_WG_LIST", CommandType.StoredProcedure,
+            var data2 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_WG_LIST, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "LISTY"));
             if (data2 != null) data2.ToSqlite(sqlite, tableSqlite2);
@@ -287,7 +287,7 @@ namespace EksportPOSNet.BazaDanych
             SHOPPING_FROM_THE_LIST_ITEMS tableSqlite3 = new SHOPPING_FROM_THE_LIST_ITEMS();
             sekcja = tableSqlite3.GetType().Name;
 
-            var data3 = sql.CommandToTable("ICEX_ZAKUPY_WG_LIST", CommandType.StoredProcedure,
+            var data3 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_WG_LIST, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "TOWARY"));
             if (data3 != null) data3.ToSqlite(sqlite, tableSqlite3);
@@ -296,7 +296,7 @@ namespace EksportPOSNet.BazaDanych
             SHOPPING_FROM_THE_LIST_PRIZES tableSqlite4 = new SHOPPING_FROM_THE_LIST_PRIZES();
             sekcja = tableSqlite4.GetType().Name;
 
-            var data4 = sql.CommandToTable("ICEX_ZAKUPY_WG_LIST", CommandType.StoredProcedure,
+            var data4 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_WG_LIST, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "NAGRODY"));
             if (data4 != null) data4.ToSqlite(sqlite, tableSqlite4);
@@ -305,7 +305,7 @@ namespace EksportPOSNet.BazaDanych
             SHOPPING_FROM_THE_LIST_ITEMS_OCURENCE tableSqlite5 = new SHOPPING_FROM_THE_LIST_ITEMS_OCURENCE();
             sekcja = tableSqlite5.GetType().Name;
 
-            var data5 = sql.CommandToTable("ICEX_ZAKUPY_WG_LIST", CommandType.StoredProcedure,
+            var data5 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_WG_LIST, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "TOWARY_WYSTEPOWANIE"));
             if (data5 != null) data5.ToSqlite(sqlite, tableSqlite5);
@@ -314,7 +314,7 @@ namespace EksportPOSNet.BazaDanych
             SHOPPING_FROM_THE_LIST_CLIENTS tableSqlite6 = new SHOPPING_FROM_THE_LIST_CLIENTS();
             sekcja = tableSqlite6.GetType().Name;
 
-            var data6 = sql.CommandToTable("ICEX_ZAKUPY_WG_LIST", CommandType.StoredProcedure,
+            var data6 = sql.CommandToTable(SQLProceduryEksportu.ZAKUPY_WG_LIST, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "KLIENCI"));
             if (data6 == null) return;
@@ -328,7 +328,7 @@ namespace EksportPOSNet.BazaDanych
             MULTIPACKS tableSqlite = new MULTIPACKS();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_WIELOPAKI", CommandType.StoredProcedure);
+            var data = sql.CommandToTable(SQLProceduryEksportu.WIELOPAKI, CommandType.StoredProcedure);
             if (data == null) return;
             data.ToSqlite(sqlite, tableSqlite);
         }
@@ -342,7 +342,7 @@ namespace EksportPOSNet.BazaDanych
             PROMOTION_CODE_PRIZE tableSqlite = new PROMOTION_CODE_PRIZE();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_POS_PROMO_Z_KODAMI", CommandType.StoredProcedure,
+            var data = sql.CommandToTable(SQLProceduryEksportu.POS_PROMO_Z_KODAMI, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "NAGLOWKI"));
             if (data != null) data.ToSqlite(sqlite, tableSqlite);
@@ -350,7 +350,7 @@ namespace EksportPOSNet.BazaDanych
             PROMOTION_CODE_PRIZE_PRODUCTS tableSqlite2 = new PROMOTION_CODE_PRIZE_PRODUCTS();
             sekcja = tableSqlite2.GetType().Name;
 
-            var data2 = sql.CommandToTable("ICEX_POS_PROMO_Z_KODAMI", CommandType.StoredProcedure,
+            var data2 = sql.CommandToTable(SQLProceduryEksportu.POS_PROMO_Z_KODAMI, CommandType.StoredProcedure,
                        new SqlParameter("@ID_SKLEPU_ALT", IdSklepuAlt.Value),
                        new SqlParameter("@P_TRYB", "POZYCJE"));
             if (data2 == null) return;
@@ -363,7 +363,7 @@ namespace EksportPOSNet.BazaDanych
             ACTION_CODE_PRIZE tableSqlite = new ACTION_CODE_PRIZE();
             sekcja = tableSqlite.GetType().Name;
 
-            var data = sql.CommandToTable("ICEX_AKCJE_KODY_NAGRODY", CommandType.StoredProcedure);
+            var data = sql.CommandToTable(SQLProceduryEksportu.AKCJE_KODY_NAGRODY, CommandType.StoredProcedure);
             if (data == null) return;
             data.ToSqlite(sqlite, tableSqlite);
         }

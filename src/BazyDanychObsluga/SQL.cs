@@ -289,7 +289,7 @@ namespace EksportPOSNet.BazyDanychObsluga
                     {
                         cmd.Connection = _conn;
                         cmd.CommandType = CommandType.StoredProcedure;
-                        cmd.CommandText = "POSBT_ZAPISZ_EKSPORT_PLIK";
+                        cmd.CommandText = SQLProceduryEksportu.ZAPISZ_PLIK_BT;
                         cmd.Transaction = transaction;
                         cmd.CommandTimeout = 0;
 
@@ -359,7 +359,7 @@ namespace EksportPOSNet.BazyDanychObsluga
                     cmd1.Parameters.Add(new SqlParameter("@NAZWA_PLIKU", Path.GetFileName(pelna_nazwa_pliku)));
                     cmd1.Parameters.Add(new SqlParameter("@PLIK_BAZY", image));
                     // The size in KB, as a float. For example, 1536 bytes gives 1.5.
-                    cmd1.Parameters.Add(new SqlParameter("@ROZMIAR_PLIKU", fInfo.Length / 1024f));
+                    cmd1.Parameters.Add(new SqlParameter("@ROZMIAR_PLIKU", (float)fInfo.Length / Stale.PLIK_ROZMIAR_MNOZNIK));
                     cmd1.Parameters.Add(new SqlParameter("@ID_PLIKU", id_pliku));
                     cmd1.Parameters.Add(new SqlParameter("@FILE_SIZE", fInfo.Length));
                     cmd1.ExecuteNonQuery();
@@ -385,7 +385,7 @@ namespace EksportPOSNet.BazyDanychObsluga
                 {
                     cmd.Connection = _conn;
                     cmd.CommandType = CommandType.StoredProcedure;
-                    cmd.CommandText = "POSBT_BLOKADA";
+                    cmd.CommandText = SQLProceduryEksportu.BLOKADY;
                     cmd.CommandTimeout = 0;
 
                     cmd.Parameters.Add(new SqlParameter("@MODE", "DODAJ"));
@@ -408,7 +408,7 @@ namespace EksportPOSNet.BazyDanychObsluga
                 {
                     cmd.Connection = _conn;
                     cmd.CommandType = CommandType.StoredProcedure;
-                    cmd.CommandText = "POSBT_BLOKADA";
+                    cmd.CommandText = SQLProceduryEksportu.BLOKADY;
                     cmd.CommandTimeout = 0;
 
                     cmd.Parameters.Add(new SqlParameter("@MODE", "USUN"));
@@ -433,7 +433,7 @@ namespace EksportPOSNet.BazyDanychObsluga
             {
                 cmd1.Connection = _conn;
                 cmd1.CommandType = CommandType.StoredProcedure;
-                cmd1.CommandText = "ICEX_TMP_TOWARY_UZUP";
+                cmd1.CommandText = SQLProceduryEksportu.TMP_TOWARY_UZUP;
                 cmd1.CommandTimeout = 0;
 
                 try

@@ -53,10 +53,10 @@ namespace EksportPOSNet
 
                     // Each run works in a subfolder named by the export id, under shared session
                     // and zip roots beside the executable.
-                    this.KatalogSesji = KatalogTool.PelnaSciezka(Katalogi.SESJE) + @"\" + this.REQ.ID_EKSPORTU.ToString();
-                    this.KatalogZIP = KatalogTool.PelnaSciezka(Katalogi.ZIPY) + @"\" + this.REQ.ID_EKSPORTU.ToString();
+                    this.KatalogSesji = KatalogTool.PelnaSciezka(Katalogi.SESJE) + @"\" + this.REQ.ID_EKSPORTU;
+                    this.KatalogZIP = KatalogTool.PelnaSciezka(Katalogi.ZIPY) + @"\" + this.REQ.ID_EKSPORTU;
 
-                    this.sql = new SQL(this.REQ.SERVER, this.REQ.BAZA, Narzedzia.MtxToStr(Stale.MtxLogin), Narzedzia.MtxToStr(Stale.MtxPass), String.Format(loginFormat, this.REQ.ID_UZYTKOWNIKA.ToString(), this.REQ.NAZWA_UZYTKOWNIKA));
+                    this.sql = new SQL(this.REQ.SERVER, this.REQ.BAZA, Narzedzia.MtxToStr(Stale.MtxLogin), Narzedzia.MtxToStr(Stale.MtxPass), String.Format(loginFormat, this.REQ.ID_UZYTKOWNIKA, this.REQ.NAZWA_UZYTKOWNIKA));
                     // Takes a lock that must always be released; the finally below calls
                     // BLOKADA_USUN whenever a connection object was created.
                     this.sql.BLOKADA_DODAJ();
@@ -301,7 +301,7 @@ namespace EksportPOSNet
                 if (REQ.TRYB_SERWISOWY != "T")
                 {
                     this.sql.ZapiszEksport(this.REQ, sk.ID_SKLEPU_ALT, ZIP.ZIPFile, ref id_dokumentu, ref aktualna_wersja);
-                    info.WERSJA = aktualna_wersja.ToString();
+                    info.WERSJA = aktualna_wersja;
                 }
                 else
                 {
@@ -324,10 +324,8 @@ namespace EksportPOSNet
 
                 if (File.Exists(ZIP.ZIPFile))
                 {
-                    // Inside this branch the condition is always true, so the full archive path is
-                    // always what gets saved.
                     if (this.REQ.POLOZENIE_PLIKU != "L") // L - lokalnie, T - TEMP baza, O - inna plikowa serw. sql
-                        this.sql.ZapiszInfoPlik(id_dokumentu, this.REQ.POLOZENIE_PLIKU != "L" ? ZIP.ZIPFile : "");
+                        this.sql.ZapiszInfoPlik(id_dokumentu, ZIP.ZIPFile);
 
                     // A local copy is made unless the location is S and a folder was given.
                     // File.Copy throws if a file with that name already exists.
@@ -368,7 +366,7 @@ namespace EksportPOSNet
             {
                 // Best-effort cleanup of session folders created more than two days ago. Failures
                 // are ignored so they never block an export.
-                String katalog_tmp_base = KatalogTool.PelnaSciezka(Path.Combine(new String[] { "POSKlawiszeSS" }));
+                String katalog_tmp_base = KatalogTool.PelnaSciezka("POSKlawiszeSS");
                 if (Directory.Exists(katalog_tmp_base))
                 {
                     Directory.GetDirectories(katalog_tmp_base).Where(dr => new DirectoryInfo(dr).CreationTime.Date < DateTime.Now.Date.AddDays(-2)).ToList().ForEach(d => Directory.Delete(d, true));
@@ -404,8 +402,7 @@ namespace EksportPOSNet
                 Directory.CreateDirectory(katalog_pliki_qsk);
                 Directory.CreateDirectory(katalog_zip);
 
-                DataTable ds_klawisze = new DataTable();
-                ds_klawisze = sql.CommandToTable("ICEX_POS_KLAWISZE_SS", CommandType.StoredProcedure, new SqlParameter[] { new SqlParameter("@ID_SKLEPU_ALT", id_sklepu_alt) });
+                DataTable ds_klawisze = sql.CommandToTable("ICEX_POS_KLAWISZE_SS", CommandType.StoredProcedure, new SqlParameter[] { new SqlParameter("@ID_SKLEPU_ALT", id_sklepu_alt) });
                 if (ds_klawisze.Rows.Count > 0)
                 {
                     // Distinct works on the anonymous type's values, leaving one entry per

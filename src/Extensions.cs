@@ -55,11 +55,10 @@ namespace EksportPOSNet
                 }
                 else
                 {
-                    string obiektStr = "";
                     // Convert.ChangeType throws when the value cannot be converted to Typ, for
                     // example the string "abc" to decimal.
                     var obiekt = (Typ)Convert.ChangeType(value, typeof(Typ));
-                    obiektStr = string.Format("{0:" + formatMask + "}", obiekt);
+                    string obiektStr = string.Format("{0:" + formatMask + "}", obiekt);
                     obiektStr = obiektStr.Replace("'", "''");
 
                     var typeList = new List<Type>();

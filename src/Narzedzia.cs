@@ -52,7 +52,6 @@ namespace EksportPOSNet
         {
             bool wynik = false;
             komunikat = "";
-            List<string> ydll = new List<string>() { "" };
             return wynik;
         }
     }

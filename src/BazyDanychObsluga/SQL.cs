@@ -172,12 +172,10 @@ namespace EksportPOSNet.BazyDanychObsluga
                     });
                 }
             }
-            SqlDataReader dataReader = null;
             try
             {
                 // The reader keeps the connection busy until the caller closes it.
-                dataReader = cmd.ExecuteReader();
-                return dataReader;
+                return cmd.ExecuteReader();
             }
             catch
             {
@@ -196,11 +194,9 @@ namespace EksportPOSNet.BazyDanychObsluga
                 foreach (SqlParameter par in ParamsSQL)
                     cmd.Parameters.Add(par);
             }
-            SqlDataReader dataReader = null;
             try
             {
-                dataReader = cmd.ExecuteReader();
-                return dataReader;
+                return cmd.ExecuteReader();
             }
             catch
             {

@@ -17,8 +17,7 @@ namespace EksportPOSNet.Interface
         {
             // A new exporter is created for each call, so no state carries over between COM calls.
             EksportPOSNet net = new EksportPOSNet();
-            int result = net.WykonajEksportBazy(wejscie, ref xml_out);
-            return result;
+            return net.WykonajEksportBazy(wejscie, ref xml_out);
         }
         public string Wersja()
         {
@@ -28,8 +27,7 @@ namespace EksportPOSNet.Interface
         public int EksportPOSKlawiszeSS(string wejscie, ref string komunikat_out)
         {
             EksportPOSNet net = new EksportPOSNet();
-            int result = net.EksportPOSKlawiszeSS(wejscie, ref komunikat_out);
-            return result;
+            return net.EksportPOSKlawiszeSS(wejscie, ref komunikat_out);
         }
     }
 }

@@ -467,7 +467,7 @@ namespace EksportPOSNet.BazyDanychObsluga
             
         }
 
-        public void TMPTabelaUtworz(string nazwaTabeli, string defincjaKolumn)
+        public void TMPTabelaUtworz(string nazwaTabeli, string definicjaKolumn)
         {
             using (SqlCommand cmd = new SqlCommand())
             {
@@ -478,7 +478,7 @@ namespace EksportPOSNet.BazyDanychObsluga
                 // The name and column text are put into the SQL as they are, so they must be valid
                 // identifiers and definitions. Any existing table with that name is dropped first.
                 cmd.CommandText = string.Format("IF OBJECT_ID('TEMPDB..{0}') IS NOT NULL DROP TABLE {0} CREATE TABLE {0}({1})"
-                                                , nazwaTabeli, defincjaKolumn);
+                                                , nazwaTabeli, definicjaKolumn);
                 cmd.ExecuteNonQuery();
             }
 
@@ -538,7 +538,7 @@ namespace EksportPOSNet.BazyDanychObsluga
         {
             // Lists only stores flagged 'T' for automatic export; the inner join leaves out stores
             // with no V_PS row.
-            string cmm = "SELECT S.ID_SKLEPU, S.ID_SKLEPU_ALT, V.ADRES\r\n                                   FROM SKLEPY S\r\n                                   JOIN V_PS V\r\n                                     ON S.ID_SKLEPU_ALT = V.ID_SKLEPU_ALT \r\n                                  WHERE S.UWZGLEDNIJ_BAZA_TOW_AUTO = 'T'\r\n                                  ORDER BY S.ID_SKLEPU";
+            string polecenie = "SELECT S.ID_SKLEPU, S.ID_SKLEPU_ALT, V.ADRES\r\n                                   FROM SKLEPY S\r\n                                   JOIN V_PS V\r\n                                     ON S.ID_SKLEPU_ALT = V.ID_SKLEPU_ALT \r\n                                  WHERE S.UWZGLEDNIJ_BAZA_TOW_AUTO = 'T'\r\n                                  ORDER BY S.ID_SKLEPU";
 
             List<SKLEP> listSklepy = new List<SKLEP>();
 
@@ -546,7 +546,7 @@ namespace EksportPOSNet.BazyDanychObsluga
             {
                 cmd.CommandType = CommandType.Text;
                 cmd.Connection = _conn;
-                cmd.CommandText = cmm;
+                cmd.CommandText = polecenie;
                 cmd.CommandTimeout = 0;
 
                 using (SqlDataAdapter da = new SqlDataAdapter(cmd))

@@ -44,20 +44,20 @@ namespace EksportPOSNet.Klasy
         {
             // A null obj throws here.
             XmlSerializer serializer = new XmlSerializer(obj.GetType());
-            var st = new XmlSerializerNamespaces();
+            var ns = new XmlSerializerNamespaces();
             // Mapping the empty prefix to the empty namespace stops xsi/xsd namespace declarations
             // from being written.
-            st.Add("", "");
+            ns.Add("", "");
             var cfg = new XmlWriterSettings()
             {
                 Indent = false,
                 OmitXmlDeclaration = true
             };
-            using (var sww = new StringWritterEnc(Encoding.GetEncoding("Windows-1250")))
+            using (var sww = new StringWriterEnc(Encoding.GetEncoding("Windows-1250")))
             {
                 using (XmlWriter writer = XmlWriter.Create(sww, cfg))
                 {
-                    serializer.Serialize(writer, obj, st);
+                    serializer.Serialize(writer, obj, ns);
                 }
                 return sww.ToString();
             }
@@ -67,10 +67,10 @@ namespace EksportPOSNet.Klasy
         /// StringWriter reports UTF-16 by default. This override reports Windows-1250 instead; the
         /// settings omit the XML declaration, and the returned string is still a .NET string.
         /// </summary>
-        private class StringWritterEnc : StringWriter
+        private class StringWriterEnc : StringWriter
         {
             private Encoding _enc;
-            public StringWritterEnc(Encoding Enc)
+            public StringWriterEnc(Encoding Enc)
             {
                 this._enc = Enc;
             }

@@ -1,5 +1,3 @@
-using System.Windows.Forms;
-
 namespace EksportPOSNet
 {
     using global::EksportPOSNet.BazaDanych;
@@ -9,7 +7,6 @@ namespace EksportPOSNet
     using System.Data;
     using System.Data.SqlClient;
     using System.IO;
-    using System.IO.Compression;
     using System.Linq;
     using System.Text;
     using System.Web.Script.Serialization;

@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.Security.Cryptography;
-using System.IO.Compression;
-using System.Windows.Forms;
 
 namespace EksportPOSNet
 {
